@@ -104,7 +104,7 @@ static int rechne(double nennmass, const char *toleranzlage, int bohrung,
     char *ende;
     long n;
     int k;
-    double D, t, x, o, u;
+    double D, t, x, o;
 
     if (!(nennmass > 0 && nennmass <= 500))
         return 1;
@@ -126,30 +126,21 @@ static int rechne(double nennmass, const char *toleranzlage, int bohrung,
     /* K der Bohrung: 0.6 * cbrt(D) wie k bei Grad 4 ... 7 */
     x = abmass(l, bohrung ? 5 : n, D);
     if (!strcmp(l, "js"))
-    {
         o = t / 2;
-        u = -o;
-    }
     else if (isnan(x))
         return 2;
     else if (!bohrung)
-    {
         o = l[0] <= 'h' ? x : x + t;
-        u = o - t;
-    }
+    /* Bohrung A ... H: EI = -es, ES = EI + IT */
+    else if (l[0] <= 'h')
+        o = t - x;
+    /* K, M, N bis Grad 8 und P ... ZC bis Grad 7: ES = -ei + Delta */
+    else if (n <= (strcmp(l, "p") < 0 ? 8 : 7))
+        o = -x + t - it(n - 1, D);
     else
-    {
-        if (l[0] <= 'h')
-            o = t - x;
-        /* K, M, N bis Grad 8 und P ... ZC bis Grad 7: ES = -ei + Delta */
-        else if (n <= (strcmp(l, "p") < 0 ? 8 : 7))
-            o = -x + t - it(n - 1, D);
-        else
-            o = l[0] == 'k' || l[0] == 'n' ? 0 : -x;
-        u = o - t;
-    }
+        o = l[0] == 'k' || l[0] == 'n' ? 0 : -x;
     *es = o / 1000;
-    *ei = u / 1000;
+    *ei = (o - t) / 1000;
     return 0;
 }
 
