@@ -19,6 +19,9 @@ namespace ISO286LibCSharp
         // Unser Callback armiert?
         public static bool CallbackOk;
 
+        // Sperre, damit nie zwei Threads zugleich registrieren
+        private static readonly object InitLock = new object();
+
         // Übergabe unserer Funktion an die DLL (int _stdcall
         // SetCallbackFunktion (void (__stdcall *) ()) );
         [DllImport(DLLName, CharSet = CharSet.Auto,
@@ -63,19 +66,19 @@ namespace ISO286LibCSharp
         public static void Init()
         {
             // nur einmalig den Callback armieren
-            if (!CallbackOk)
+            lock (InitLock)
             {
-                // Zuweisung der Instanzvariablen an eine
-                // private oder public Klassenvariable.
-                _Callback = new Iso286Callback(Callback);
+                if (!CallbackOk)
+                {
+                    // Zuweisung der Instanzvariablen an eine
+                    // private oder public Klassenvariable.
+                    _Callback = new Iso286Callback(Callback);
 
-                // Bekanntgabe an die DLL
-                SetCallbackFunktion(_Callback);
+                    // Bekanntgabe an die DLL; meldet sie nicht 0, wird
+                    // beim nächsten Aufruf erneut registriert
+                    CallbackOk = SetCallbackFunktion(_Callback) == 0;
+                }
             }
-
-            // The flag is set even if SetCallbackFunktion returns an error code, so registration
-            // is never retried. Init has no lock, so two threads may register twice.
-            CallbackOk = true;
         }
 
         // der Inhalt der Funktion ist - typischerweise -
