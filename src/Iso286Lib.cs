@@ -96,15 +96,14 @@ namespace ISO286LibCSharp
             // The DLL writes each deviation through a raw pointer, so each needs its own block of
             // unmanaged memory the size of one double, 8 bytes.
             IntPtr es_ptr, ei_ptr;
-            double esei = 0;
 
             // Callback bei der DLL bekannt machen
             Init();
 
             // Speicher im unmanaged Heap anlegen, damit die
             // DLL die Werte beschreiben kann
-            es_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(esei));
-            ei_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(esei));
+            es_ptr = Marshal.AllocHGlobal(sizeof(double));
+            ei_ptr = Marshal.AllocHGlobal(sizeof(double));
 
             try
             {
@@ -132,15 +131,14 @@ namespace ISO286LibCSharp
             string toleranzlage, out double es, out double ei)
         {
             IntPtr es_ptr, ei_ptr;
-            double esei = 0;
 
             // Callback bei der DLL bekannt machen
             Init();
 
             // Speicher im unmanaged Heap anlegen, damit die
             // DLL die Werte beschreiben kann
-            es_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(esei));
-            ei_ptr = Marshal.AllocHGlobal(Marshal.SizeOf(esei));
+            es_ptr = Marshal.AllocHGlobal(sizeof(double));
+            ei_ptr = Marshal.AllocHGlobal(sizeof(double));
 
             try
             {
